@@ -63,8 +63,9 @@ public class GameController : MonoBehaviour
 		if(remains <= 0){
 			remain.text = "None remain";
         	win();
+		} else {
+			remain.text = "Remain until goal: " + remains;
 		}
-		remain.text = "Remain until goal: " + remains;
 		infected.text = "Infected: " + numInfected;
 	}
 
@@ -79,8 +80,8 @@ public class GameController : MonoBehaviour
     private void win(){
 		resultTitle.text = "You Won!";
     	resultText.text = "Man, you are really good at this. Your disease spreading skills are second to none.";
-		// Needs an object at the path Audio/Music that has a MusicControler.
-		MusicControler control = GameObject.Find("Audio/Music").GetComponent<MusicControler>();
+		// Music may be inactive after the speed-up, so it is found as a child of Audio.
+		MusicControler control = GameObject.Find("Audio").transform.Find("Music").GetComponent<MusicControler>();
 		control.win();
     	endGame();
     }

@@ -21,6 +21,6 @@ public class MainMenu : MonoBehaviour
 
     public void PlaySound()
     {
-        
+        GetComponent<AudioSource>().Play();
     }
 }

@@ -39,8 +39,8 @@ public class MusicControler : MonoBehaviour
     }
 	public void win(){
 		hasWon = true;
-		GameObject allmusic = GameObject.Find("Audio/Music");
-		allmusic.SetActive(false);
+		gameObject.SetActive(false);
+		speed.SetActive(false);
 		GameObject victory = GameObject.FindGameObjectWithTag("Victory");
         AudioSource song = victory.GetComponent<AudioSource>();
         song.Play();
