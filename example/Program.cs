@@ -33,6 +33,7 @@ while(!Application.quit && (line = Console.ReadLine()) != null)
 				GameObject button = GameObject.Find(words[1]) ?? throw new ArgumentException("no such active object: " + words[1]);
 				foreach(Component c in button.components.ToList())
 					c.GetType().GetMethod(words[2])?.Invoke(c, null);
+				Time.Advance(Time.deltaTime);
 				break;
 			case "show":
 				foreach(GameObject o in active.Where(o => words.Length == 1 || o.name == words[1] || o.tag == words[1]))

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Xunit;
 using static UnityEngine.GameObject;
 
-// The stand-in's state is static.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class GameTests
@@ -55,7 +54,7 @@ public class GameTests
 		Assert.Equal("Death in 30s", Text("LifeStatus"));
 		Assert.Equal(60, Find("LifeBar").GetComponent<Image>().rectTransform.sizeDelta.y);
 		Time.Advance(30);
-		Assert.Equal("You Lost!", Text("Canvas/EndMenu/ResultTitle"));
+		Assert.Equal("You Lost!", Text("ResultTitle"));
 		Assert.StartsWith("Look, you died", Text("ResultText"));
 		Assert.False(Find("Player").GetComponent<PlayerController>().enabled);
 	}

@@ -341,7 +341,7 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		// The stand-in of the build settings' scene list: each scene's builder by name.
+		// The build settings' scene list: each scene's builder by name.
 		public static readonly Dictionary<string, Action> buildSettings = new();
 		// The loaded scene's objects, in creation order.
 		public static readonly List<GameObject> objects = new();
