@@ -242,8 +242,8 @@ namespace UnityEngine
 					Try(() => Resume(t));
 			send(null, "LateUpdate");
 
-			SceneManager.objects.RemoveAll(o => gone(o.transform));
-			timers.RemoveAll(t => !SceneManager.objects.Contains(t.owner.gameObject));
+			if(SceneManager.objects.RemoveAll(o => gone(o.transform)) > 0)
+				timers.RemoveAll(t => !SceneManager.objects.Contains(t.owner.gameObject));
 		}
 
 		internal static void Start(MonoBehaviour owner, IEnumerator routine, string method)
