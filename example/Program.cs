@@ -31,7 +31,7 @@ while(!Application.quit && (line = Console.ReadLine()) != null)
 				break;
 			case "click":
 				GameObject button = GameObject.Find(words[1]) ?? throw new ArgumentException("no such active object: " + words[1]);
-				foreach(Component c in button.components.ToList())
+				foreach(Component c in button.components)
 					c.GetType().GetMethod(words[2])?.Invoke(c, null);
 				Time.Advance(Time.deltaTime);
 				break;

@@ -194,6 +194,8 @@ namespace UnityEngine
 		internal static readonly List<Timer> timers = new();
 		static HashSet<(Collider, Collider)> contacts = new();
 
+		static bool due(float at) => at <= time + 0.001f;
+
 		public static void Advance(float seconds)
 		{
 			for(int n = (int)MathF.Round(seconds / deltaTime); n > 0; n--)
@@ -204,7 +206,7 @@ namespace UnityEngine
 		{
 			steps++;
 			List<Component> components = SceneManager.objects.SelectMany(o => o.components).ToList();
-			bool gone(Transform t) => t != null && (t.gameObject.destroyAt <= time + 0.001f || gone(t.parent));
+			bool gone(Transform t) => t != null && (due(t.gameObject.destroyAt) || gone(t.parent));
 			bool on(Behaviour b) => b.enabled && b.gameObject.activeInHierarchy;
 			void send(GameObject o, string message, object arg = null)
 			{
@@ -237,7 +239,7 @@ namespace UnityEngine
 			contacts = touching;
 
 			send(null, "Update");
-			foreach(Timer t in timers.Where(t => t.due <= time + 0.001f).ToList())
+			foreach(Timer t in timers.Where(t => due(t.due)).ToList())
 				if(timers.Contains(t))
 					Try(() => Resume(t));
 			send(null, "LateUpdate");
