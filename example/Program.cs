@@ -58,7 +58,6 @@ while(!Application.quit && (line = Console.ReadLine()) != null)
 	Console.WriteLine($"[{SceneManager.GetActiveScene().name} {Time.time:0.00}s] " + string.Join(" | ", active.SelectMany(o => o.components).OfType<Text>().Select(t => t.text)));
 }
 
-// Unity objects by name.
 static string Show(object v) => v is Component c ? c.gameObject.name : v is UnityEngine.Object o ? o.name : v + "";
 
 public static class Scenes

@@ -88,7 +88,7 @@ public class PlayerController : MonoBehaviour
 		vomitOnCooldown = true;
 		// One unit ahead of the player, pushed 2 along z, away from the camera.
 		Vector3 vomitLocation = transform.position + new Vector3(0,0,2) + transform.up;
-		Instantiate(vomit, vomitLocation, new Quaternion(0,0,0,0));
+		Instantiate(vomit, vomitLocation, Quaternion.identity);
 		yield return new WaitForSeconds(vomitCooldown);
 		vomitOnCooldown = false;
 	}

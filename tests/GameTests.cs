@@ -9,7 +9,7 @@ using static UnityEngine.GameObject;
 
 public class GameTests
 {
-	// Loads a scene of the example's; its NPCs wait far off for a test to put them where it needs.
+	// Loads an example scene; its NPCs wait far off until a test places them.
 	static void Load(string scene)
 	{
 		Scenes.Register();

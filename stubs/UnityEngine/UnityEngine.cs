@@ -308,6 +308,7 @@ namespace UnityEngine
 	{
 		public float x, y, z, w;
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Quaternion identity => new(0, 0, 0, 1);
 		// Degrees; turns about z, then x, then y.
 		public static Quaternion Euler(float x, float y, float z) => Turn(new(0, 1, 0), y) * Turn(new(1, 0, 0), x) * Turn(new(0, 0, 1), z);
 		static Quaternion Turn(Vector3 axis, float degrees)
