@@ -94,7 +94,7 @@ namespace UnityEngine
 	{
 		public Transform parent;
 		public Vector3 localPosition;
-		public Quaternion localRotation = new(0, 0, 0, 1);
+		public Quaternion localRotation = Quaternion.identity;
 
 		// The game places root objects only.
 		public Vector3 position
