@@ -53,8 +53,8 @@ public class GameController : MonoBehaviour
 		int remains;
 
 		foreach(GameObject entity in npcs){
-        	NPCController npccontol = entity.GetComponent<NPCController>();
-			if(npccontol.infected){
+        	NPCController npccontrol = entity.GetComponent<NPCController>();
+			if(npccontrol.infected){
 				numInfected++;
 			}
 		}
